@@ -2,8 +2,6 @@ using LormeDor.Front.Plugin.Kitchen.Models;
 using LormeDor.Front.Plugin.Kitchen.WPF;
 using Resto.Front.Api;
 using Resto.Front.Api.Attributes;
-using Resto.Front.Api.MultiThreadingUtils;
-using Resto.Front.Api.Attributes.JetBrains;
 using Resto.Front.Api.UI;
 using System;
 using System.Collections.Generic;

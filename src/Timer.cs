@@ -3,7 +3,6 @@ using LormeDor.Front.Plugin.Kitchen.WPF;
 using LormeDor.Front.UI;
 using Resto.Front.Api;
 using Resto.Front.Api.Attributes;
-using Resto.Front.Api.Attributes.JetBrains;
 using Resto.Front.Api.UI;
 using System;
 using System.Collections.Generic;
