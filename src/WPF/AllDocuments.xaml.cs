@@ -31,6 +31,12 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
             // in that case.
             StoreReportItemDtoes response = IikoApiClient.Instance.GetStoreReport();
             var response1 = new ActToSendCache();
+            // Acts whose document number stands in the report are sent; they are listed below as
+            // sent, not here.
+            if (response != null)
+            {
+                documentIds.AddRange(response11.Instanse.Items.Where(x => response.StoreReportItemDto.Any(r => r.DocumentNum == x.Code)).Select(x => x.GuidCache));
+            }
             foreach (var acts in response1.Instanse.Items)
             {
                 if (!documentIds.Contains(acts.GuidCache))
@@ -60,7 +66,6 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                         ActCodeCache act = response11.Instanse.Items.FirstOrDefault(x => x.Code == result.DocumentNum);
                         if (act != null)
                         {
-                            documentIds.Add(act.GuidCache);
                             var button = new Button
                             {
                                 Background = Brushes.White,
