@@ -186,29 +186,38 @@ namespace LormeDor.Front.Plugin.Kitchen
             XmlSerializer serializer = new XmlSerializer(typeof(StoreReportItemDtoes));
 
             Authorize();
-
-            var responseMessage = _client.GetAsync(
-                "resto/api/reports/storeOperations?key="+_authorizationKey + "&dateFrom=" +
-                DateTime.Now.AddDays(-1).ToString("dd.MM.yyyy") + "&dateTo=" + DateTime.Now.ToString("dd.MM.yyyy") + "&documentType=PRODUCTION_DOCUMENT").Result;
-
-            // On a non-success status this throws before Logout, so the session is left open.
-            if (!responseMessage.IsSuccessStatusCode)
-
+            try
             {
-                throw new IikoApiClientException(
-                    $"Unable GetStoreReport: '{responseMessage.StatusCode}'; Reason: {responseMessage.ReasonPhrase};");
+                var responseMessage = _client.GetAsync(
+                    "resto/api/reports/storeOperations?key="+_authorizationKey + "&dateFrom=" +
+                    DateTime.Now.AddDays(-1).ToString("dd.MM.yyyy") + "&dateTo=" + DateTime.Now.ToString("dd.MM.yyyy") + "&documentType=PRODUCTION_DOCUMENT").Result;
+
+                // No connection or a non-success status ends in the catch below: logged, logged out,
+                // and null, which callers treat as no connection to the server.
+                if (!responseMessage.IsSuccessStatusCode)
+
+                {
+                    throw new IikoApiClientException(
+                        $"Unable GetStoreReport: '{responseMessage.StatusCode}'; Reason: {responseMessage.ReasonPhrase};");
+                }
+                var content = responseMessage.Content.ReadAsStringAsync().Result;
+                PluginContext.Log.Info(content ?? "");
+
+                Logout();
+
+                // Reads the body a second time as a stream; this relies on the content having been
+                // buffered by the earlier string read.
+                Stream reader = responseMessage.Content.ReadAsStreamAsync().Result;
+                var report = (StoreReportItemDtoes) serializer.Deserialize(reader);            
+
+                return report;
             }
-            var content = responseMessage.Content.ReadAsStringAsync().Result;
-            PluginContext.Log.Info(content ?? "");
-
-            Logout();
-
-            // Reads the body a second time as a stream; this relies on the content having been
-            // buffered by the earlier string read.
-            Stream reader = responseMessage.Content.ReadAsStreamAsync().Result;
-            var report = (StoreReportItemDtoes) serializer.Deserialize(reader);            
-
-            return report;
+            catch (Exception ex)
+            {
+                PluginContext.Log.Error($"{ex}");
+                Logout();
+                return null;
+            }
         }
         /// <summary>
         /// Cookie domain is the configured host; Secure means it is only sent over https.

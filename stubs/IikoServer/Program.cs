@@ -116,14 +116,15 @@ app.Run(args[0]);
 return 0;
 
 // The certificate for localhost is made once and kept beside the server as cert.pfx; its public
-// part, cert.pem, is what `cert-sync --user cert.pem` takes so that Mono's clients trust it.
+// part, cert.pem, is what `cert-sync --user cert.pem` takes so that Mono's clients trust it. Each
+// has a subject of its own, as Mono's store files a certificate under its subject's hash.
 static X509Certificate2 LoadOrCreateCertificate(string folder)
 {
     var pfx = Path.Combine(folder, "cert.pfx");
     if (!File.Exists(pfx))
     {
         using var rsa = RSA.Create(2048);
-        var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var request = new CertificateRequest($"CN=localhost, O={Guid.NewGuid()}", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         var names = new SubjectAlternativeNameBuilder();
         names.AddDnsName("localhost");
         names.AddIpAddress(IPAddress.Loopback);

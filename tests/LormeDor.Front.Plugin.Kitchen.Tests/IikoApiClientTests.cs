@@ -63,6 +63,25 @@ namespace LormeDor.Front.Plugin.Kitchen.Tests
         }
 
         [Fact]
+        public void StoreReportIsNullWhenTheServerCantBeReached()
+        {
+            var client = IikoApiClient.Instance;
+            var address = Configuration.Default.IikoAddresServer;
+            Configuration.Default["IikoAddresServer"] = $"https://localhost:{Host.FreePort()}/";
+            try
+            {
+                IikoApiClient.Instance = null;
+
+                Assert.Null(IikoApiClient.Instance.GetStoreReport());
+            }
+            finally
+            {
+                Configuration.Default["IikoAddresServer"] = address;
+                IikoApiClient.Instance = client;
+            }
+        }
+
+        [Fact]
         public void WrongPasswordShowsTheServersMessageAndSendsNothing()
         {
             Configuration.Default["IikoPassword"] = "wrong";

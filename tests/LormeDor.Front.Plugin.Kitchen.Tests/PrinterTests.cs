@@ -22,6 +22,7 @@ namespace LormeDor.Front.Plugin.Kitchen.Tests
 
         static PrinterTests()
         {
+            _ = Host.Front;
             Configuration.Default["KitchenPrinterIp"] = "127.0.0.1";
             Configuration.Default["DefaultPrinterPort"] = port;
             var folder = Host.NewFolder();
