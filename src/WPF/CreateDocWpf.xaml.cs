@@ -292,6 +292,10 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                         Resto.Front.Api.PluginContext.Operations.AddNotificationMessage("Документ отправлен на сервер", "Kitchen", null);
                         this.Close();
                     }
+                    else
+                    {
+                        Resto.Front.Api.PluginContext.Operations.AddErrorMessage("Документ не отправлен", "Kitchen", null);
+                    }
                 }
                 else
                 {
