@@ -101,7 +101,7 @@ namespace LormeDor.Front.Plugin.Kitchen
         /// <summary>
         /// Any exception while opening counts as unavailable; the connection is always closed.
         /// </summary>
-        public static bool СheckPrinterAvailability(string ip)
+        public static bool CheckPrinterAvailability(string ip)
         {
             var res = true;            
             Connection conn = null;
@@ -136,7 +136,7 @@ namespace LormeDor.Front.Plugin.Kitchen
                 string kitchenPrinterIp;
                 if (Ips.TryGetValue(type, out kitchenPrinterIp))
                 {
-                    if (СheckPrinterAvailability(kitchenPrinterIp))
+                    if (CheckPrinterAvailability(kitchenPrinterIp))
                     {
                         SendZplOverTcp(zplData, kitchenPrinterIp);
                     }

@@ -44,7 +44,7 @@ namespace LormeDor.Front.Plugin.Kitchen
                 string status = "ALIVE";
                 // Staff are notified only on a state change, so a printer that stays down warns
                 // once, not every two minutes.
-                if (Printer.СheckPrinterAvailability(printer.Value))
+                if (Printer.CheckPrinterAvailability(printer.Value))
                 {
                     if (Printer.UnavailablePrinters.Contains(printer.Value))
                     {
