@@ -115,10 +115,10 @@ namespace LormeDor.Front.Plugin.Kitchen
 
                 StringBuilder entitiesList = new StringBuilder();
                 // Only accounts whose Type is INVENTORY_ASSETS are logged as storehouse accounts.
-                var entitiesListS = from x in accountEntities where x.Type=="INVENTORY_ASSETS" select x;
+                var storehouseAccounts = from x in accountEntities where x.Type=="INVENTORY_ASSETS" select x;
 
                 entitiesList.AppendLine("\nStorehouse accounts:");
-                foreach (var entity in entitiesListS)
+                foreach (var entity in storehouseAccounts)
                 {
                     entitiesList.Append("Id: ").Append(entity.Id).Append(", Name: ").Append(entity.Name).AppendLine(".");
                 }

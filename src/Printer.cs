@@ -228,9 +228,9 @@ namespace LormeDor.Front.Plugin.Kitchen
                     Resto.Front.Api.PluginContext.Log.Info("Printer adress: " + printer.Address);
 
                 }
-                var numberOfUsbPrinters = Zebra.Sdk.Printer.Discovery.UsbDiscoverer.GetZebraUsbPrinters();
+                var usbPrinters = Zebra.Sdk.Printer.Discovery.UsbDiscoverer.GetZebraUsbPrinters();
 
-                foreach (Zebra.Sdk.Printer.Discovery.DiscoveredUsbPrinter printer in numberOfUsbPrinters)
+                foreach (Zebra.Sdk.Printer.Discovery.DiscoveredUsbPrinter printer in usbPrinters)
                 {
 
                     Resto.Front.Api.PluginContext.Log.Info("USB printer adress: " + printer.Address);

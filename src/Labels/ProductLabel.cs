@@ -42,7 +42,7 @@ namespace LormeDor.Front.Plugin.Kitchen.Labels
             {
                 barcode = product.BarcodeContainers[0].Barcode;
             }
-            var years = "";
+            var expiryDate = "";
             // Expiry is the current time plus the days, hours and minutes of ExpirationTime; with
             // 1 day 6 h 30 min at 10:00, a label made on 01.03.25 expires 02.03.25 16:30.
             if (product.ExpirationTime.HasValue)
@@ -56,7 +56,7 @@ namespace LormeDor.Front.Plugin.Kitchen.Labels
                 date = date.AddDays(days);
                 date = date.AddHours(hours);
                 date = date.AddMinutes(minutes);
-                years = date.ToString("dd.MM.yy HH:mm");
+                expiryDate = date.ToString("dd.MM.yy HH:mm");
             }
             var commands = string.Empty;
             commands += "^XA";
@@ -79,7 +79,7 @@ namespace LormeDor.Front.Plugin.Kitchen.Labels
             commands += "^CW0,15";
             commands += "^FO40,100";
             commands += "^FH^FDИзготовлено: " + DateTime.Now.ToString("dd.MM.yy HH:mm") + "^FS";
-            commands += "^FO40,120^FH^FDГоден до: " + years + "^FS";
+            commands += "^FO40,120^FH^FDГоден до: " + expiryDate + "^FS";
             // The price is formatted with the current culture, so its decimal separator can be a
             // comma.
             commands += string.Format("^FO40,138^CF0,20^FH^FDЦена: {0}р^FS" , Math.Round( product.Price , 2));

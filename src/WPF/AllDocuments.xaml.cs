@@ -26,30 +26,30 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
         {
             viewManager = vm;
             InitializeComponent();
-            var response11 = new ActToCheckCache();
+            var checkCache = new ActToCheckCache();
             // A null result is treated as no connection to the server. Saved acts are still listed
             // in that case.
             StoreReportItemDtoes response = IikoApiClient.Instance.GetStoreReport();
-            var response1 = new ActToSendCache();
+            var sendCache = new ActToSendCache();
             // Acts whose document number stands in the report are sent; they are listed below as
             // sent, not here.
             if (response != null)
             {
-                documentIds.AddRange(response11.Instanse.Items.Where(x => response.StoreReportItemDto.Any(r => r.DocumentNum == x.Code)).Select(x => x.GuidCache));
+                documentIds.AddRange(checkCache.Instanse.Items.Where(x => response.StoreReportItemDto.Any(r => r.DocumentNum == x.Code)).Select(x => x.GuidCache));
             }
-            foreach (var acts in response1.Instanse.Items)
+            foreach (var act in sendCache.Instanse.Items)
             {
-                if (!documentIds.Contains(acts.GuidCache))
+                if (!documentIds.Contains(act.GuidCache))
                 {
-                    Button result2 = new Button
+                    Button button = new Button
                     {
                         Background = Brushes.White,
                         Content = "Акт не отправлен на сервер, " +
-                        Resto.Front.Api.PluginContext.Operations.GetProductById(acts.Products[0].ProductId).Name,
-                        Uid = acts.GuidCache.ToString()
+                        Resto.Front.Api.PluginContext.Operations.GetProductById(act.Products[0].ProductId).Name,
+                        Uid = act.GuidCache.ToString()
                     };
-                    result2.Click += BtnOpenSavedClick;
-                    stack.Children.Add(result2);
+                    button.Click += BtnOpenSavedClick;
+                    stack.Children.Add(button);
                 }
             }
             if (response != null)
@@ -63,7 +63,7 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                         documentNum.Add(result.DocumentNum);
                         // Sent documents are matched to local acts by their server document
                         // number. A document with no local cache entry is not listed.
-                        ActCodeCache act = response11.Instanse.Items.FirstOrDefault(x => x.Code == result.DocumentNum);
+                        ActCodeCache act = checkCache.Instanse.Items.FirstOrDefault(x => x.Code == result.DocumentNum);
                         if (act != null)
                         {
                             var button = new Button
@@ -88,11 +88,11 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
         {
             // This window closes before the editor opens, so only the editor stays on screen.
             this.Close();
-            var tb = (Button)e.OriginalSource;
+            var button = (Button)e.OriginalSource;
             UiDispatcher.DispatcherCallback(() =>
             {
                 // Opens the act read-only, loaded by the Guid stored in the button's Uid.
-                createDocWpf = new CreateDocWpf(viewManager, ActState.Sended, tb.Uid);
+                createDocWpf = new CreateDocWpf(viewManager, ActState.Sended, button.Uid);
                 createDocWpf.Topmost = true;
                 createDocWpf.ShowDialog();
             });
@@ -100,12 +100,12 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
         private void BtnOpenSavedClick(object sender, RoutedEventArgs e)
         {
             this.Close();
-            var tb = (Button)e.OriginalSource;
+            var button = (Button)e.OriginalSource;
             UiDispatcher.DispatcherCallback(() =>
             {
                 // Opens the saved act for editing under the same Guid, so saving again updates
                 // that cache entry.
-                createDocWpf = new CreateDocWpf(viewManager, ActState.Saved, tb.Uid);
+                createDocWpf = new CreateDocWpf(viewManager, ActState.Saved, button.Uid);
                 createDocWpf.Topmost = true;
                 createDocWpf.ShowDialog();
             });

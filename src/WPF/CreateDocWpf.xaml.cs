@@ -56,8 +56,8 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                 GenerateButtons(allGuids);
                 if (actState == ActState.Saved)
                 {
-                    var response = new ActToSendCache();
-                    var items = response.CheckAct(new Guid(docNumber));
+                    var sendCache = new ActToSendCache();
+                    var items = sendCache.CheckAct(new Guid(docNumber));
                     foreach (var item in items.Products)
                     {
 
@@ -105,8 +105,8 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
             {
                 // Sent acts are shown read-only. The delete and count buttons get no handlers, and
                 // the save, send and search controls are hidden.
-                var response = new ActToSendCache();
-                var items = response.CheckAct(new Guid(docNumber));
+                var sendCache = new ActToSendCache();
+                var items = sendCache.CheckAct(new Guid(docNumber));
                 foreach (var item in items.Products)
                 {
 
@@ -152,8 +152,8 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
             NumberInputDialogResult number = (NumberInputDialogResult)viewManager.ShowInputDialog("Введите количество", InputDialogTypes.Number);
             if (number != null)
             {
-                var tb = (Button)e.OriginalSource;
-                tb.Content = number.Number.ToString();
+                var button = (Button)e.OriginalSource;
+                button.Content = number.Number.ToString();
             }
             ShowDialog();
         }
@@ -165,13 +165,13 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
             NumberInputDialogResult number = (NumberInputDialogResult)viewManager.ShowInputDialog("Введите количество", InputDialogTypes.Number);
             if (number != null)
             {
-                var tb = (Button)e.OriginalSource;
+                var button = (Button)e.OriginalSource;
                 TextBox result = new TextBox
                 {
                     IsReadOnly = true,
-                    Text = tb.Content.ToString(),
+                    Text = button.Content.ToString(),
                     Margin = new Thickness(0, 0, -68, 0),
-                    Uid = tb.Uid,
+                    Uid = button.Uid,
                     TabIndex = index
                 };
                 Button buttonAdd = new Button
@@ -187,7 +187,7 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                     Margin = new Thickness(43, 0, 0, 0),
                     Background = Brushes.White,
                     TabIndex = index,
-                    Uid = tb.Uid
+                    Uid = button.Uid
                 };
                 buttonDelete.Click += BtnDeleteClick;
                 buttonAdd.Click += BtnAddCountClick;
@@ -282,13 +282,13 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                         Items = new Items { Item = items }
                     };
                     var response = IikoApiClient.Instance.ProductionDocument(request);
-                    var response1 = new ActToCheckCache();
+                    var checkCache = new ActToCheckCache();
                     // Only a valid response links the server document number to the local Guid.
                     // AllDocuments needs that link to list the act as sent.
                     if (response.Valid)
                     {
-                        var actresponse = new ActCodeCache() { Code = response.DocumentNumber, GuidCache = cacheGuide };
-                        response1.CheckAndAdd(actresponse, cacheGuide);
+                        var actCode = new ActCodeCache() { Code = response.DocumentNumber, GuidCache = cacheGuide };
+                        checkCache.CheckAndAdd(actCode, cacheGuide);
                         Resto.Front.Api.PluginContext.Operations.AddNotificationMessage("Документ отправлен на сервер", "Kitchen", null);
                         this.Close();
                     }
@@ -340,8 +340,8 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
         {
             try
             {
-                var tb = (Button)e.OriginalSource;
-                var tbindex = tb.TabIndex;
+                var button = (Button)e.OriginalSource;
+                var rowIndex = button.TabIndex;
                 // Copies the children before the loop, because removing elements while enumerating
                 // the live collection would throw.
                 var stackChildren = stack.Children.OfType<UIElement>().ToList();
@@ -352,7 +352,7 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                         var result = (TextBox)element;
                         // Only controls of the clicked row share its TabIndex, so exactly that
                         // row's three cells are removed.
-                        if (result.TabIndex == tbindex)
+                        if (result.TabIndex == rowIndex)
                         {
                             stack.Children.Remove(element);
                         }
@@ -360,7 +360,7 @@ namespace LormeDor.Front.Plugin.Kitchen.WPF
                     if (element is Button)
                     {
                         var result = (Button)element;
-                        if (result.TabIndex == tbindex)
+                        if (result.TabIndex == rowIndex)
                         {
                             stack.Children.Remove(element);
                         }
