@@ -70,9 +70,7 @@ namespace LormeDor.Front.Plugin.Kitchen
         {
             try
             {
-                NewActCache outValue;
-                var check = Instanse.TryGetById(num, out outValue);
-                if (check)
+                if (Instanse.TryGetById(num, out NewActCache outValue))
                 {
                     return outValue;
                 }

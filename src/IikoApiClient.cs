@@ -208,9 +208,7 @@ namespace LormeDor.Front.Plugin.Kitchen
                 // Reads the body a second time as a stream; this relies on the content having been
                 // buffered by the earlier string read.
                 Stream reader = responseMessage.Content.ReadAsStreamAsync().Result;
-                var report = (StoreReportItemDtoes) serializer.Deserialize(reader);            
-
-                return report;
+                return (StoreReportItemDtoes) serializer.Deserialize(reader);
             }
             catch (Exception ex)
             {

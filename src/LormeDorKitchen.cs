@@ -155,9 +155,8 @@ namespace LormeDor.Front.Plugin.Kitchen
         /// </summary>
         private static void UnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs args)
         {
-            if(args.ExceptionObject is AggregateException)
+            if(args.ExceptionObject is AggregateException agregateException)
             {
-                var agregateException = args.ExceptionObject as AggregateException;
                 agregateException.Handle(AggregateExceptionHandler);
             }
         }
@@ -168,8 +167,7 @@ namespace LormeDor.Front.Plugin.Kitchen
         {
             if (args.Exception != null)
             {
-                var agregateException = args.Exception;
-                agregateException.Handle(AggregateExceptionHandler);
+                args.Exception.Handle(AggregateExceptionHandler);
                 args.SetObserved();
             }
         }

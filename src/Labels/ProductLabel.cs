@@ -25,7 +25,7 @@ namespace LormeDor.Front.Plugin.Kitchen.Labels
                 }).Where(c => c.UTF8Bytes.Length > 1).ToList();
             foreach (var c in chars)
             {
-                var newChars = string.Join("",c.UTF8Bytes.Select(b => "_" + BitConverter.ToString(new byte[] {b}).ToLower()).ToArray());
+                var newChars = string.Join("",c.UTF8Bytes.Select(b => "_" + BitConverter.ToString(new byte[] {b}).ToLower()));
                 newZplCommand = newZplCommand.Replace(c.key, newChars);
             }
             return newZplCommand;
